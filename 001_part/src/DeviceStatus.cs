@@ -1,0 +1,47 @@
+using UnityEngine;
+
+public class DeviceStatus
+{
+	private const string className = "jp.selrozo.carapp.unityinterface.util.DeviceStatus";
+
+	private static AndroidJavaClass targetClass;
+
+	private static DeviceStatus instance;
+
+	/// <summary>
+	/// Runs once, before the first static call, so targetClass is bound before the two queries use
+	/// it.
+	/// </summary>
+	static DeviceStatus()
+	{
+		if (DeviceStatus.instance != null)
+		{
+			return;
+		}
+		DeviceStatus.instance = new DeviceStatus();
+		DeviceStatus.instance.Init();
+	}
+
+	/// <summary>
+	/// Calling Init again replaces the shared Java class binding.
+	/// </summary>
+	public void Init()
+	{
+		DeviceStatus.targetClass = new AndroidJavaClass("jp.selrozo.carapp.unityinterface.util.DeviceStatus");
+	}
+
+	public static bool isNetworkReachable()
+	{
+		bool result = true;
+		result = DeviceStatus.targetClass.CallStatic<bool>("isNetWork", new object[0]);
+		return result;
+	}
+
+	public static ulong getDiskFree()
+	{
+		ulong result = 1073741824uL;
+		long num = DeviceStatus.targetClass.CallStatic<long>("getStorageFree", new object[0]);
+		result = (ulong)num;
+		return result;
+	}
+}

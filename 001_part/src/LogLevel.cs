@@ -1,0 +1,9 @@
+/// <summary>
+/// Ordered by severity, lowest first.
+/// </summary>
+public enum LogLevel
+{
+    DEBUG,
+    INFO,
+    ERROR
+}
