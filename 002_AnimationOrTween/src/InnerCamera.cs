@@ -81,7 +81,7 @@ public class InnerCamera : MonoBehaviour {
 	/// Sets this object's position and rotation. RotateCamera drives rotateObject. With animation
 	/// true, only the targets change and the angles ease toward them.
 	/// </summary>
-	public void UpdateCameraTransform(Vector3 position, Quaternion rotation, bool animation) {
+	public void UpdateCameraTransform(Vector3 position, Quaternion rotation, bool animation = false) {
 		transform.localPosition = position;
 		
 		Vector3 angle = rotation.eulerAngles;
