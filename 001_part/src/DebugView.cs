@@ -58,6 +58,21 @@ public class DebugView : MonoBehaviour {
         }
     }
 
+    private void OnGUI() {
+        if (!SceneStatus.Instance.AppConfig.DevelopmentMode) {
+            return;
+        }
+        GUILayout.BeginArea(new Rect(Screen.width - 100, 0, 100, 100));
+        if (GUILayout.Button("DebugView", GUILayout.ExpandWidth(true), GUILayout.ExpandHeight(true))) {
+            visiblity = !visiblity;
+        }
+        GUILayout.EndArea();
+
+        if (visiblity) {
+            windowRect = GUI.Window(0, windowRect, ShowWindow, "DebugView");
+        }
+    }
+
     private void InitInstance() {
         // The window covers the lower half of the screen, sized from the screen at the time of
         // creation.
@@ -83,6 +98,18 @@ public class DebugView : MonoBehaviour {
         if (!SceneStatus.Instance.AppConfig.DevelopmentMode) {
             return;
         }
+
+        records.Add(item);
+        var className = item.StackFrame.GetMethod().DeclaringType.ToString();
+        if (!classDict.ContainsKey(className)) {
+            classDict[className] = true;
+        }
+        foreach (var tag in item.tag) {
+            if (!tagDict.ContainsKey(tag)) {
+                tagDict[tag] = true;
+            }
+        }
+        filterChanged = true;
 
         switch (item.LogLevel)
         {

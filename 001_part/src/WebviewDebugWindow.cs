@@ -38,6 +38,20 @@ public class WebviewDebugWindow : MonoBehaviour
 
 	private void Update()
 	{
+		if (this.logChanged)
+		{
+			this.UpdateLog();
+			this.logChanged = false;
+		}
+	}
+
+	private void OnGUI()
+	{
+		if (DebugWindowChanger.Instance.visibility && DebugWindowChanger.IsCurrent(this))
+		{
+			this.UpdateSkin();
+			this.windowRect = GUI.Window(1, this.windowRect, this.ShowWebViewDebugWindow, "WebviewDebug");
+		}
 	}
 
 	private void UpdateSkin()

@@ -4,11 +4,11 @@ using System.IO;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using SharpCompress.Archive;
+using SharpCompress.Archives;
 using SharpCompress.Common;
-using SharpCompress.Reader;
-using SharpCompress.Reader.Zip;
-using SharpCompress.Writer;
+using SharpCompress.Readers;
+using SharpCompress.Readers.Zip;
+using SharpCompress.Writers;
 
 /// <summary>
 /// 共通用初期化クラス
@@ -267,7 +267,7 @@ public class BaseSceneMain : MonoBehaviour
 
                         // コンテンツを展開
                         DebugView.Info("BaseSceneMain - コンテンツの展開を開始");
-                        yield return StartCoroutine(ExtractZipRoutine(contentsVersion, DownloadContentsType.CarContents, car, generation, resultContentsCallback, sp));
+                        yield return StartCoroutine(ExtractZipRoutine(contentsVersion, DownloadContentsType.Contents, car, generation, resultContentsCallback, sp));
 
                         // 展開エラー
                         if (!isSuccessContents)
@@ -293,7 +293,7 @@ public class BaseSceneMain : MonoBehaviour
                             }
                         }
                         // テクスチャを展開
-                        yield return StartCoroutine(ExtractZipRoutine(modelVersion, DownloadContentsType.ModelContents, car, generation, resultModelCallback, sp));
+                        yield return StartCoroutine(ExtractZipRoutine(modelVersion, DownloadContentsType.Model, car, generation, resultModelCallback, sp));
                         // 展開エラー
                         if (!isSuccessModel)
                         {
@@ -334,7 +334,7 @@ public class BaseSceneMain : MonoBehaviour
                         carDC.RemoveLocalZipAll(contentsVersion);
 
                         DebugView.Info("BaseSceneMain - 車種コンテンツがダウンロード&展開に成功。ローカルバージョン更新");
-                        UpdateLocalVersionConfig(car, generation, DownloadContentsType.CarContents);
+                        UpdateLocalVersionConfig(car, generation, DownloadContentsType.Contents);
                     }
 
                     if (isSuccessModel)
@@ -343,7 +343,7 @@ public class BaseSceneMain : MonoBehaviour
                         modelDC.RemoveLocalZipAll(modelVersion);
 
                         DebugView.Info("BaseSceneMain - 3Dモデルがダウンロード&展開に成功。ローカルバージョン更新");
-                        UpdateLocalVersionConfig(car, generation, DownloadContentsType.ModelContents);
+                        UpdateLocalVersionConfig(car, generation, DownloadContentsType.Model);
                     }
 
                     if (isSuccessContents || isSuccessModel)
@@ -512,7 +512,7 @@ public class BaseSceneMain : MonoBehaviour
 
                         // 展開
                         DebugView.Info("BaseSceneMain - コンテンツの展開を開始");
-                        yield return StartCoroutine(ExtractZipRoutine(emanualVersion, DownloadContentsType.EmanualContents, emanualDC.targetCarName, emanualDC.targetGenerationName, resultCallback, sp));
+                        yield return StartCoroutine(ExtractZipRoutine(emanualVersion, DownloadContentsType.Emanual, emanualDC.targetCarName, emanualDC.targetGenerationName, resultCallback, sp));
 
                         if (!isSuccessEmanual)
                         {
@@ -551,7 +551,7 @@ public class BaseSceneMain : MonoBehaviour
                         emanualDC.RemoveLocalZipAll(emanualVersion);
 
                         UpdateContentsVersion();
-                        UpdateLocalVersionConfig(emanualDC.targetCarName, emanualDC.targetGenerationName, DownloadContentsType.EmanualContents);
+                        UpdateLocalVersionConfig(emanualDC.targetCarName, emanualDC.targetGenerationName, DownloadContentsType.Emanual);
                     }
                 }
                 else
@@ -583,6 +583,8 @@ public class BaseSceneMain : MonoBehaviour
 		string generation = SceneStatus.Instance.CarStatus.Generation;
 		string downloadURL = ResourceUtil.GetServerNewsListURL(car, generation);
 
+		string localPath = ResourceUtil.GetLocalNewsListPath(car, generation);
+
 		bool isSuccessContentsLoad = false;
 		contentsLoader.Load(downloadURL, delegate(byte[] bytes) {
 			if (bytes == null || bytes.Length == 0)
@@ -591,10 +593,17 @@ public class BaseSceneMain : MonoBehaviour
 				return;
 			}
 
+			Directory.CreateDirectory(Path.GetDirectoryName(localPath));
+			File.WriteAllBytes(localPath, bytes);
 			isSuccessContentsLoad = true;
 		}, null);
 
-		yield return null;
+		yield return StartCoroutine(contentsLoader);
+
+		if (callbackToNative)
+		{
+			viewController.DownloadCompleteCallback("NewsList", isSuccessContentsLoad ? "success" : "fail", File.Exists(localPath));
+		}
 	}
 
     /// <summary>
@@ -715,7 +724,7 @@ public class BaseSceneMain : MonoBehaviour
 
                         // 展開
                         DebugView.Info("BaseSceneMain - コンテンツの展開を開始");
-                        yield return StartCoroutine(ExtractZipRoutine(faqVersion, DownloadContentsType.FaqContents, faqDC.targetCarName, faqDC.targetGenerationName, resultCallback, sp));
+                        yield return StartCoroutine(ExtractZipRoutine(faqVersion, DownloadContentsType.Faq, faqDC.targetCarName, faqDC.targetGenerationName, resultCallback, sp));
 
                         if (!isSuccessFaq)
                         {
@@ -754,7 +763,7 @@ public class BaseSceneMain : MonoBehaviour
                         faqDC.RemoveLocalZipAll(faqVersion);
 
                         UpdateContentsVersion();
-                        UpdateLocalVersionConfig(faqDC.targetCarName, faqDC.targetGenerationName, DownloadContentsType.FaqContents);
+                        UpdateLocalVersionConfig(faqDC.targetCarName, faqDC.targetGenerationName, DownloadContentsType.Faq);
                     }
                 }
                 else
@@ -1144,8 +1153,8 @@ public class BaseSceneMain : MonoBehaviour
                     float? prog = o as float?;
                     if (prog != null)
                     {
-                        progress.Progress = prog.Value;
-                        progress.Message = string.Format("{0:0}%", progress.Progress);
+                        progress.Progress = prog.Value / 100;
+                        progress.Message = string.Format("{0:0}%", prog.Value);
                     }
                 }
                 yield return null;
@@ -1178,7 +1187,7 @@ public class BaseSceneMain : MonoBehaviour
         string dlVersion = string.Empty;
         if (manager.localAppContents != null)
         {
-            AppContents.AppContentsItem term = manager.localAppContents.GetContentsItem(AppContents.ContentsType.Term);
+            AppContents.AppContentsItem term = manager.localAppContents.GetContentsItem(AppContents.ContentsType.TERM);
             if (term != null)
             {
                 dlVersion = term.version;
@@ -1195,7 +1204,7 @@ public class BaseSceneMain : MonoBehaviour
         dlVersion = string.Empty;
         if (manager.localAppContents != null)
         {
-            AppContents.AppContentsItem term = manager.localAppContents.GetContentsItem(AppContents.ContentsType.Howtouse);
+            AppContents.AppContentsItem term = manager.localAppContents.GetContentsItem(AppContents.ContentsType.HOWTOUSE);
             if (term != null)
             {
                 dlVersion = term.version;
@@ -2394,7 +2403,7 @@ public class BaseSceneMain : MonoBehaviour
         using (Stream stream = File.OpenRead (filePath)) {
             long totalSize = 0;
             int count = 0;
-            IReader reader = ReaderFactory.Open (stream, Options.KeepStreamsOpen);
+            IReader reader = ReaderFactory.Open (stream, new ReaderOptions { LeaveStreamOpen = true });
             while (reader.MoveToNextEntry())
             {
                 // ディレクトリはコピーしない
@@ -2404,7 +2413,7 @@ public class BaseSceneMain : MonoBehaviour
                 }
                 
                 long size = reader.Entry.CompressedSize;
-                reader.WriteEntryToDirectory (extractPath, ExtractOptions.ExtractFullPath | ExtractOptions.Overwrite);
+                reader.WriteEntryToDirectory (extractPath, new ExtractionOptions { ExtractFullPath = true, Overwrite = true });
                 
                 totalSize += size;
                 if (sp != null)
@@ -2460,7 +2469,7 @@ public class BaseSceneMain : MonoBehaviour
         using (Stream stream = File.OpenRead (filePath)) {
             long totalSize = 0;
             int count = 0;
-            var reader = ZipReader.Open(stream, password, Options.KeepStreamsOpen);
+            var reader = ZipReader.Open(stream, new ReaderOptions { LeaveStreamOpen = true, Password = password });
             while (reader.MoveToNextEntry()) {
                 // ディレクトリはコピーしない
                 if (reader.Entry.IsDirectory)
@@ -2468,7 +2477,7 @@ public class BaseSceneMain : MonoBehaviour
                     continue;
                 }
                 long size = reader.Entry.CompressedSize;
-                reader.WriteEntryToDirectory (extractPath, ExtractOptions.ExtractFullPath | ExtractOptions.Overwrite);
+                reader.WriteEntryToDirectory (extractPath, new ExtractionOptions { ExtractFullPath = true, Overwrite = true });
                 
                 totalSize += size;
                 sp.CurrentStepProgress = (1.0f * totalSize)/zipSize; 

@@ -183,7 +183,7 @@ public class ContentsManager {
 
     public class ConfigLoader : BaseLoader<Dictionary<string, object>, WWWLoader> {
         public void LoadConfig(Action<Dictionary<string, object>> callback) {
-            var url = ResourceUtil.GetStremingAssetsURL() + "config/appconfig.json";
+            var url = ResourceUtil.URLConcat(ResourceUtil.GetStremingAssetsURL(), "config/appconfig.json");
             DebugView.Info("設定ファイルのロードを開始します。\n" + url);
             Debug.Log("設定ファイルのロードを開始します。\n" + url);
             base.Load(url, callback);
