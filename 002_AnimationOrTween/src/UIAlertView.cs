@@ -22,7 +22,6 @@ public class UIAlertView : MonoBehaviour
 	private string message;
 	private AlertType alertType;
 	private bool isProgress = false;
-	private ProgressType progressType;
 	private float progressMax;
 	private float progress;
 	private bool showCancelButton = false;
@@ -53,7 +52,6 @@ public class UIAlertView : MonoBehaviour
 	{
 		UIAlertView view = Create(title, message);
 		view.isProgress = true;
-		view.progressType = progressType;
 		view.progress = min;
 		view.progressMax = max;
 		view.showCancelButton = showCancelButton;
@@ -122,10 +120,7 @@ public class UIAlertView : MonoBehaviour
 		GUILayout.Label(message);
 		if (isProgress)
 		{
-			if (progressType == ProgressType.Bar)
-			{
-				GUILayout.Label(string.Format("{0:0}/{1:0}", progress, progressMax));
-			}
+			GUILayout.Label(string.Format("{0:0}/{1:0}", progress, progressMax));
 			if (showCancelButton && GUILayout.Button("Cancel"))
 			{
 				Close();

@@ -9,7 +9,14 @@ public class JobTests
 	[Fact]
 	public void BootDownloadsAppContentsNativeDataAndStartsIn2DThen3D()
 	{
-		World.BootFresh();
+		World.Reset();
+		Host.Start();
+		World.Answer("ご利用規約", "OK");
+		var progress = new System.Collections.Generic.List<string>();
+		World.Slow = "howtouse";
+		try { World.RunUntil(() => { progress.AddRange(GUI.Lines.Where(l => l.Contains("/100"))); return World.Called("init2D("); }); }
+		finally { World.Slow = null; }
+		Assert.Contains("  [label] 50/100", progress);
 		Assert.True(File.Exists(World.Persistent("appcontents/term/index.html")));
 		Assert.True(File.Exists(World.Persistent("appcontents/howtouse/index.html")));
 		World.RunUntil(() => File.Exists(World.Persistent("samplecar/1/contents/library_cnt/thumbnail/cat001.jpg")));

@@ -17,14 +17,15 @@ using Xunit;
 static class World
 {
 	public static readonly string Server;
+	public static readonly string Repo;
 	public static readonly string ServerUrl;
 	static readonly string root = Path.Combine(Path.GetTempPath(), "carapp-tests-" + Guid.NewGuid().ToString("N"));
 	static readonly string installed = Path.Combine(root, "installed");
 
 	static World()
 	{
-		var repo = AppContext.BaseDirectory;
-		while (!File.Exists(Path.Combine(repo, "CarApp.sln"))) repo = Path.GetDirectoryName(repo);
+		var repo = Repo = AppContext.BaseDirectory;
+		while (!File.Exists(Path.Combine(repo, "CarApp.sln"))) Repo = repo = Path.GetDirectoryName(repo);
 		var listener = new HttpListener();
 		int port = 0;
 		for (port = 18080; port < 18180; port++)
@@ -73,12 +74,16 @@ static class World
 		}
 	}
 
+	/// <summary>Requests whose path holds this text are answered late.</summary>
+	public static string Slow;
+
 	static void Serve(HttpListener listener)
 	{
 		while (true)
 		{
 			var context = listener.GetContext();
 			var path = Path.Combine(Server, Uri.UnescapeDataString(context.Request.Url.AbsolutePath).TrimStart('/'));
+			if (Slow != null && path.Contains(Slow)) Thread.Sleep(300);
 			if (File.Exists(path))
 			{
 				var bytes = File.ReadAllBytes(path);
@@ -143,6 +148,13 @@ static class World
 		Host.Start();
 		Answer("ご利用規約", "OK");
 		RunUntil(() => Called("init2D("));
+	}
+
+	/// <summary>Only the scene status (config, car status) on an object of its own.</summary>
+	public static void BootStatus()
+	{
+		Reset();
+		SceneStatus.Init(new GameObject("status"));
 	}
 
 	/// <summary>Boots with the sample car's contents installed, to the 3D start with its touch points.</summary>
