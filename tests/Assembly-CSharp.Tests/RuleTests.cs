@@ -32,6 +32,23 @@ public class RuleTests
 		Assert.Equal("a", loaded.ModelVersionList.Single().versionName);
 	}
 
+	[Fact]
+	public void TheWebVersionComesFromItsBackupWhenTheServerFails()
+	{
+		World.BootInstalled();
+		var version = World.ServerFile("appcontents/1.0.0/version");
+		File.Move(version, version + ".away");
+		try
+		{
+			Engine.Reset();
+			Native.Calls.Clear();
+			Host.Start();
+			World.RunUntil(() => World.Called("init("));
+			Assert.Equal("1", SceneStatus.Instance.webVersionConfig.ContentsVersion);
+		}
+		finally { File.Move(version + ".away", version); }
+	}
+
 	static List<VersionItem> Versions(params string[] names)
 	{
 		return names.Select(n => new VersionItem { versionName = n }).ToList();
