@@ -153,10 +153,7 @@ namespace UnityEngine
 			bool received = false;
 			foreach (var behaviour in components.OfType<MonoBehaviour>().ToList())
 			{
-				MethodInfo method = null;
-				for (var type = behaviour.GetType(); type != null && method == null; type = type.BaseType)
-					method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-						.FirstOrDefault(m => m.Name == methodName && Accepts(m.GetParameters(), value));
+				var method = Engine.FindMethod(behaviour.GetType(), m => m.Name == methodName && Accepts(m.GetParameters(), value));
 				if (method == null) continue;
 				received = true;
 				var args = method.GetParameters().Length == 0 ? new object[0] : new[] { value };
@@ -369,16 +366,23 @@ namespace UnityEngine
 			return ActiveObjects().SelectMany(go => go.components).OfType<MonoBehaviour>().Where(b => b.enabled).ToList();
 		}
 
+		/// <summary>The first matching instance method, whatever its access, from the type up.</summary>
+		internal static MethodInfo FindMethod(Type type, Func<MethodInfo, bool> match)
+		{
+			for (; type != null; type = type.BaseType)
+			{
+				var method = type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).FirstOrDefault(match);
+				if (method != null) return method;
+			}
+			return null;
+		}
+
 		internal static void Invoke(MonoBehaviour behaviour, string methodName)
 		{
 			var key = behaviour.GetType().FullName + "." + methodName;
 			MethodInfo method;
 			if (!methods.TryGetValue(key, out method))
-			{
-				for (var type = behaviour.GetType(); type != null && method == null; type = type.BaseType)
-					method = type.GetMethod(methodName, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly, null, Type.EmptyTypes, null);
-				methods[key] = method;
-			}
+				methods[key] = method = FindMethod(behaviour.GetType(), m => m.Name == methodName && m.GetParameters().Length == 0);
 			if (method == null) return;
 			try { method.Invoke(behaviour, null); }
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException); }
@@ -427,8 +431,7 @@ namespace UnityEngine
 		{
 			var sceneName = pendingLevel;
 			pendingLevel = null;
-			foreach (var go in objects.ToList()) if (go.transform.parent == null) go.DestroyNow();
-			coroutines.Clear();
+			DestroyScene();
 			Application.loadedLevelName = sceneName;
 			building = true;
 			try { scenes[sceneName](); }
@@ -438,12 +441,16 @@ namespace UnityEngine
 			foreach (var behaviour in awake) if (!behaviour.destroyed) Invoke(behaviour, "Awake");
 		}
 
+		static void DestroyScene()
+		{
+			foreach (var go in SceneRoots()) go.DestroyNow();
+			coroutines.Clear();
+		}
+
 		/// <summary>Destroys every scene object and forgets queued work (for tests).</summary>
 		public static void Reset()
 		{
-			foreach (var go in objects.ToList()) if (go.transform.parent == null) go.DestroyNow();
-			objects.Clear();
-			coroutines.Clear();
+			DestroyScene();
 			pendingDestroy.Clear();
 			pendingLevel = null;
 			string[] message;

@@ -48,27 +48,27 @@ public class JobTests
 		World.RunUntil(() => World.Called("init("));
 	}
 
+	static void DownloadAndExtract(string method, string confirm, string callback, string extracted)
+	{
+		World.BootInstalled();
+		World.Send("{\"method\":\"" + method + "\"}");
+		World.Answer(confirm, "OK");
+		World.RunUntil(() => World.Called("DownloadCompleteCallback"));
+		Assert.Contains(callback, Native.Calls);
+		Assert.True(File.Exists(World.Persistent(extracted)));
+	}
+
 	[Fact]
 	public void DownloadEmanualExtractsAndRecordsItsVersion()
 	{
-		World.BootInstalled();
-		World.Send("{\"method\":\"DownloadEmanual\"}");
-		World.Answer("e-manual", "OK");
-		World.RunUntil(() => World.Called("DownloadCompleteCallback"));
-		Assert.Contains("DownloadCompleteCallback(Emanual, success, True)", Native.Calls);
-		Assert.True(File.Exists(World.Persistent("samplecar/1/contents/e_manual_cnt/index.html")));
+		DownloadAndExtract("DownloadEmanual", "e-manual", "DownloadCompleteCallback(Emanual, success, True)", "samplecar/1/contents/e_manual_cnt/index.html");
 		Assert.Contains("emanual", File.ReadAllText(World.Persistent("version")));
 	}
 
 	[Fact]
 	public void DownloadFaqExtracts()
 	{
-		World.BootInstalled();
-		World.Send("{\"method\":\"DownloadFaq\"}");
-		World.Answer("FAQ", "OK");
-		World.RunUntil(() => World.Called("DownloadCompleteCallback"));
-		Assert.Contains("DownloadCompleteCallback(Faq, success, True)", Native.Calls);
-		Assert.True(File.Exists(World.Persistent("samplecar/1/contents/faq_cnt/index.html")));
+		DownloadAndExtract("DownloadFaq", "FAQ", "DownloadCompleteCallback(Faq, success, True)", "samplecar/1/contents/faq_cnt/index.html");
 	}
 
 	[Fact]

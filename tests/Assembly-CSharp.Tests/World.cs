@@ -1,9 +1,7 @@
 using System;
 using System.IO;
-using System.IO.Compression;
 using System.Linq;
 using System.Net;
-using System.Text.RegularExpressions;
 using System.Threading;
 using UnityEngine;
 using Xunit;
@@ -11,8 +9,8 @@ using Xunit;
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 /// <summary>
-/// The scene as the player runs it, against a content server on this machine that serves zips built
-/// here from the sample sources; data and persistent paths point at a temporary folder.
+/// The scene as the player runs it, against a content server on this machine that serves the tree
+/// stubs/content/build.py makes from the sample sources; data and persistent paths point at a temporary folder.
 /// </summary>
 static class World
 {
@@ -24,10 +22,11 @@ static class World
 
 	static World()
 	{
-		var repo = Repo = AppContext.BaseDirectory;
-		while (!File.Exists(Path.Combine(repo, "CarApp.sln"))) Repo = repo = Path.GetDirectoryName(repo);
-		var listener = new HttpListener();
-		int port = 0;
+		var repo = AppContext.BaseDirectory;
+		while (!File.Exists(Path.Combine(repo, "CarApp.sln"))) repo = Path.GetDirectoryName(repo);
+		Repo = repo;
+		HttpListener listener = null;
+		int port;
 		for (port = 18080; port < 18180; port++)
 		{
 			try { listener = new HttpListener(); listener.Prefixes.Add("http://127.0.0.1:" + port + "/"); listener.Start(); break; }
@@ -35,43 +34,17 @@ static class World
 		}
 		ServerUrl = "http://127.0.0.1:" + port;
 		Server = Path.Combine(root, "server");
-		BuildContent(Path.Combine(repo, "stubs", "content", "source"), Server);
+		var build = System.Diagnostics.Process.Start("python3", new[] { Path.Combine(repo, "stubs", "content", "build.py"), Server, ServerUrl });
+		build.WaitForExit();
+		Assert.Equal(0, build.ExitCode);
 		new Thread(() => Serve(listener)) { IsBackground = true }.Start();
 
 		var assets = Path.Combine(root, "Assets");
-		foreach (var file in Directory.GetFiles(Path.Combine(repo, "Assets"), "*", SearchOption.AllDirectories))
-		{
-			var target = Path.Combine(assets, Path.GetRelativePath(Path.Combine(repo, "Assets"), file));
-			Directory.CreateDirectory(Path.GetDirectoryName(target));
-			File.Copy(file, target);
-		}
+		Copy(Path.Combine(repo, "Assets"), assets);
 		var config = Path.Combine(assets, "StreamingAssets", "config", "appconfig.json");
 		File.WriteAllText(config, File.ReadAllText(config).Replace("http://127.0.0.1:8080", ServerUrl));
 		Application.dataPath = assets;
 		Application.persistentDataPath = Path.Combine(root, "persistent");
-	}
-
-	/// <summary>As stubs/content/build.py: a folder named *.zip becomes that zip; sizes and root are filled in.</summary>
-	static void BuildContent(string source, string target)
-	{
-		foreach (var dir in Directory.GetDirectories(source, "*.zip", SearchOption.AllDirectories).Where(d => !Path.GetDirectoryName(d).Contains(".zip")))
-		{
-			var zip = Path.Combine(target, Path.GetRelativePath(source, dir));
-			Directory.CreateDirectory(Path.GetDirectoryName(zip));
-			ZipFile.CreateFromDirectory(dir, zip);
-		}
-		foreach (var file in Directory.GetFiles(source, "*", SearchOption.AllDirectories).Where(f => !f.Contains(".zip" + Path.DirectorySeparatorChar)))
-		{
-			var copy = Path.Combine(target, Path.GetRelativePath(source, file));
-			Directory.CreateDirectory(Path.GetDirectoryName(copy));
-			File.Copy(file, copy);
-		}
-		foreach (var file in Directory.GetFiles(target, "*", SearchOption.AllDirectories).Where(f => f.EndsWith(".json") || f.EndsWith("version")))
-		{
-			var text = File.ReadAllText(file).Replace("{{root}}", ServerUrl);
-			text = Regex.Replace(text, @"\{\{size:([^}]+)\}\}", m => new FileInfo(Path.Combine(target, m.Groups[1].Value)).Length.ToString());
-			File.WriteAllText(file, text);
-		}
 	}
 
 	/// <summary>Requests whose path holds this text are answered late.</summary>
