@@ -609,12 +609,11 @@ public class CarManager {
         {
             GameObject.DestroyImmediate(model);
         }
-        // The copy dictionary is set to null, so colour changes after this would throw until the
-        // manager is set up again.
         currentMaterial = null;
         currentCubemap = null;
         materialDict = null;
-        copyMaterialDict = null;
+        isMaterialLoaded = false;
+        copyMaterialDict.Clear();
         _selectedModel.Clear();
         assetBundleManager.UnloadAllAsset();
     }

@@ -161,8 +161,9 @@ public class SceneMain : BaseSceneMain
 		{
 			isNeedChengeExteriorScene = false;
 			touchPointManager.HideTouchoint();
-			// If the scene is already exterior, ChangeExterior returns at once and no model load
-			// starts on this call.
+			// ChangeExterior loads the current setting, and only when the view is not exterior yet.
+			SceneStatus.Instance.CarStatus.CurrentCarSetting = carSetting;
+			isExteriorScene = false;
 			ChangeExterior();
 		}
 		else

@@ -199,6 +199,27 @@ public class JobTests
 	}
 
 	[Fact]
+	public void ChangeCarWithoutReloadLetsTheNextShowCarLoadTheNewCarInTheExterior()
+	{
+		void ChangeCarAndShowIt()
+		{
+			World.Send("{\"method\":\"ChangeCar\",\"arg\":{\"Car\":\"Sample Car\",\"Generation\":\"1\",\"ReloadScene\":false}}");
+			Native.Calls.Clear();
+			World.Send("{\"method\":\"ShowCar\",\"arg\":{\"gradeId\":\"2\",\"eColorCd\":\"W01\",\"iColorCd\":\"bbb\",\"ePartsIds\":[\"body_std\",\"wheel_b\"],\"iPartsIds\":[\"seat_std\"]}}");
+			World.RunUntil(() => World.Called("ShowCarCompleteCallback"));
+			Assert.Equal("MainCamera", Camera.main.name);
+			Assert.Equal(new[] { "body_std", "wheel_b" }, GameObject.FindGameObjectsWithTag("Option").Select(g => g.name).OrderBy(n => n));
+			Assert.All(GameObject.FindGameObjectsWithTag("CarBody"), body => Assert.Equal(0.95f, body.renderer.sharedMaterial.color.g, 3));
+		}
+		World.BootInstalled();
+		World.ShowCar();
+		ChangeCarAndShowIt();
+		World.Send("{\"method\":\"SwitchingInExterior\",\"arg\":{\"viewpoint\":\"interior\"}}");
+		World.RunUntil(() => Native.Calls.Count(c => c == "ShowCarCompleteCallback()") == 2);
+		ChangeCarAndShowIt();
+	}
+
+	[Fact]
 	public void SetEnableUnityTouchEventStopsCamerasAndTaps()
 	{
 		World.BootInstalled();
