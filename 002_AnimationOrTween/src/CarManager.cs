@@ -446,8 +446,9 @@ public class CarManager {
 
     private IEnumerator InitColorMaterial()
     {
-        // The colour material bundle is loaded only once, guarded by isMaterialLoaded. The
-        // materials stay usable after Unload(false) because loaded objects are kept.
+        // The colour material bundle is loaded once per car, guarded by isMaterialLoaded, which
+        // UnloadAll clears. The materials stay usable after Unload(false) because loaded objects
+        // are kept.
         materialDict = new Dictionary<string, Material>();
         var car = SceneStatus.Instance.CarStatus.Car;
         var generation = SceneStatus.Instance.CarStatus.Generation;
