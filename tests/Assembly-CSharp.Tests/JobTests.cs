@@ -204,9 +204,7 @@ public class JobTests
 		void ChangeCarAndShowIt()
 		{
 			World.Send("{\"method\":\"ChangeCar\",\"arg\":{\"Car\":\"Sample Car\",\"Generation\":\"1\",\"ReloadScene\":false}}");
-			Native.Calls.Clear();
-			World.Send("{\"method\":\"ShowCar\",\"arg\":{\"gradeId\":\"2\",\"eColorCd\":\"W01\",\"iColorCd\":\"bbb\",\"ePartsIds\":[\"body_std\",\"wheel_b\"],\"iPartsIds\":[\"seat_std\"]}}");
-			World.RunUntil(() => World.Called("ShowCarCompleteCallback"));
+			World.ShowCar("2", "\"body_std\",\"wheel_b\"", "W01");
 			Assert.Equal("MainCamera", Camera.main.name);
 			Assert.Equal(new[] { "body_std", "wheel_b" }, GameObject.FindGameObjectsWithTag("Option").Select(g => g.name).OrderBy(n => n));
 			Assert.All(GameObject.FindGameObjectsWithTag("CarBody"), body => Assert.Equal(0.95f, body.renderer.sharedMaterial.color.g, 3));

@@ -147,10 +147,10 @@ static class World
 		RunUntil(() => Called("init(") && TouchPointManager.Instance.touchPointInfo != null);
 	}
 
-	public static void ShowCar(string grade = "1", string parts = "\"body_std\",\"wheel_a\",\"spoiler\"")
+	public static void ShowCar(string grade = "1", string parts = "\"body_std\",\"wheel_a\",\"spoiler\"", string color = "C7P")
 	{
 		Native.Calls.Clear();
-		Send("{\"method\":\"ShowCar\",\"arg\":{\"gradeId\":\"" + grade + "\",\"eColorCd\":\"C7P\",\"iColorCd\":\"bbb\",\"ePartsIds\":[" + parts + "],\"iPartsIds\":[\"seat_std\",\"dashboard\"]}}");
+		Send("{\"method\":\"ShowCar\",\"arg\":{\"gradeId\":\"" + grade + "\",\"eColorCd\":\"" + color + "\",\"iColorCd\":\"bbb\",\"ePartsIds\":[" + parts + "],\"iPartsIds\":[\"seat_std\",\"dashboard\"]}}");
 		RunUntil(() => Called("ShowCarCompleteCallback"));
 	}
 
