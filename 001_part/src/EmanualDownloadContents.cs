@@ -21,8 +21,8 @@ public class EmanualDownloadContents : BaseDownloadContents {
         string dirPath = Path.GetDirectoryName(filePath);
         string targetPattern = Path.GetFileName(filePath);
 
-        // Directory.GetDirectories rejects an empty path, so return early instead.
-        if (string.IsNullOrEmpty(dirPath) || string.IsNullOrEmpty(targetPattern))
+        // Directory.GetDirectories rejects an empty or missing path, so return early instead.
+        if (string.IsNullOrEmpty(dirPath) || string.IsNullOrEmpty(targetPattern) || !Directory.Exists(dirPath))
             return false;
 
         string[] targetDirs = Directory.GetDirectories(dirPath, targetPattern);

@@ -583,7 +583,7 @@ public class VersionConfig
                         // on choosing the fallback.
                         isMatchAppVer = true;
                     }
-                    else if((latestVersion == null) || (latestVersion.CompareTo(appVer) > 0))
+                    else if((latestVersion == null) || (latestVersion.CompareTo(appVer) < 0))
                     {
                         //最新バージョンを保持
                         latestVersion = appVer;
