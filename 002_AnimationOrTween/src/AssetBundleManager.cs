@@ -132,6 +132,10 @@ public class AssetBundleManager : IProgressable {
 			bundle = AssetBundle.CreateFromFile(path);
 			stepProgress.CurrentStepProgress = 1f;
 		}
+		// A bundle that could not be opened ends the load, as a missing file does.
+		if(bundle == null) {
+			yield break;
+		}
 
 
 		dt.Add();
@@ -144,6 +148,7 @@ public class AssetBundleManager : IProgressable {
 		// 共通アセットを読む
 		cachedCommonAsset= bundle.LoadAll();
 		sharedAssetBundle = bundle;
+		stepProgress.NextStep();
 	}
 
 	/// <summary>
@@ -242,6 +247,11 @@ public class AssetBundleManager : IProgressable {
 			bundle = AssetBundle.CreateFromFile(path);
 			stepProgress.CurrentStepProgress = 1f;
 		}
+		// A bundle that could not be opened calls back with null, as a missing file does.
+		if(bundle == null) {
+			callback(null);
+			yield break;
+		}
 
 
 		
@@ -336,6 +346,11 @@ public class AssetBundleManager : IProgressable {
 			bundle = AssetBundle.CreateFromFile(path);
 			stepProgress.CurrentStepProgress = 1f;
 		}
+		// A bundle that could not be opened calls back with null, as a missing file does.
+		if(bundle == null) {
+			callback(null);
+			yield break;
+		}
 		//この処理が長い（最大2秒）
 		
 		dt.Add();
@@ -425,6 +440,11 @@ public class AssetBundleManager : IProgressable {
 		}else{
 			bundle = AssetBundle.CreateFromFile(path);
 			stepProgress.CurrentStepProgress = 1f;
+		}
+		// A bundle that could not be opened calls back with null, as a missing file does.
+		if(bundle == null) {
+			callback(null);
+			yield break;
 		}
 		//この処理が長い（最大2秒）
 		

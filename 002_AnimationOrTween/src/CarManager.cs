@@ -135,9 +135,15 @@ public class CarManager {
             DebugView.Log("割り込み実行を開始します");
         }
         // This is reached when the worker finished and handed over its number. A request that was
-        // neither handed over nor still waiting gives up here.
+        // neither handed over nor still waiting gives up here; one that was handed over while a
+        // newer request waits passes its number on to that request and gives up.
         if (!IsCanWork(requestSeq))
         {
+            if (currentWorkingRequestSeq == requestSeq)
+            {
+                currentWorkingRequestSeq = waitingRequestSeq;
+                waitingRequestSeq = -1;
+            }
             if (_progress != null) { _progress.IsFinish = true; }
             yield break;
         }
@@ -348,7 +354,7 @@ public class CarManager {
             {
                 yield return null;
             }
-            isMaterialLoaded = true;
+            isMaterialLoaded = materialDict.Count > 0;
         }
         //マテリアルの変更
         var colorKey = ("bc_" + ecolor);
@@ -447,8 +453,8 @@ public class CarManager {
     private IEnumerator InitColorMaterial()
     {
         // The colour material bundle is loaded once per car, guarded by isMaterialLoaded, which
-        // UnloadAll clears. The materials stay usable after Unload(false) because loaded objects
-        // are kept.
+        // UnloadAll clears and a load that gave no material leaves false. The materials stay
+        // usable after Unload(false) because loaded objects are kept.
         materialDict = new Dictionary<string, Material>();
         var car = SceneStatus.Instance.CarStatus.Car;
         var generation = SceneStatus.Instance.CarStatus.Generation;
@@ -459,6 +465,7 @@ public class CarManager {
         if (System.IO.File.Exists(path) == false)
         {
             DebugView.Error("No such material.[" + path + "]");
+            yield break;
         }
         AssetBundleCreateRequest bundleRequest = AssetBundle.CreateFromMemory(System.IO.File.ReadAllBytes(path));
         while (!bundleRequest.isDone)
@@ -530,6 +537,7 @@ public class CarManager {
                         {
                             cgo.transform.parent = parent;
                         }
+                        _selectedModel[itemKeyName] = cgo;
                     } else
                     {
                         var t1 = Time.realtimeSinceStartup;
