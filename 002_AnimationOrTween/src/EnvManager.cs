@@ -60,7 +60,7 @@ public class EnvManager : MonoBehaviour {
         }
         currentSurround = LoadSurround(index);
         currentReflection = LoadReflection(index);
-        return true;
+        return currentSurround != null;
     }
 
     private GameObject LoadSurround(int index) {

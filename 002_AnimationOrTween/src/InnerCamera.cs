@@ -13,8 +13,8 @@ public class InnerCamera : MonoBehaviour {
 	public float smoothFactor = 0.3f; // for smooth movement, 0.1(slow) ~ 1(fast)
 	public float tiltAngleLimitMax = 45.0f;  // if camera tilts over this angle, camera position will fixed
 	public float tiltAngleLimitMin = -5.0f;  // if camera is tilts lower than this angle, camera position will fixed
-	public float zoomDistanceLimitMax = 50.0f; // limits distance before car
-	public float zoomDistanceLimitMin = 70.0f; // limits distance before car
+	public float zoomDistanceLimitMax = 70.0f; // limits distance before car
+	public float zoomDistanceLimitMin = 50.0f; // limits distance before car
 	
 	// Movement modify variables
 	float rotateAnglePerPixel = 0; // calculated in editor runtime
@@ -53,7 +53,7 @@ public class InnerCamera : MonoBehaviour {
 		// pixel.
 		tiltAnglePerPixel = 120.0f / Screen.height;
 		// The zoom range is spread over the screen diagonal. At 1920x1080 (diagonal ≈ 2203) with
-		// the default limits this is (50-70)/2203 ≈ -0.0091 per pixel.
+		// the default limits this is (70-50)/2203 ≈ 0.0091 per pixel.
 		zoomDistancePerPixel = (zoomDistanceLimitMax - zoomDistanceLimitMin) / 
 				(Mathf.Sqrt(Mathf.Pow(Screen.width, 2.0f) + Mathf.Pow(Screen.height, 2.0f)));
 		

@@ -423,7 +423,7 @@ public class OutsideCamera : MonoBehaviour {
 				targetCamera.transform.forward * (-zoomVelocity * Time.deltaTime);
 		}else if(!distanceLimit){
 			targetCamera.transform.position +=
-				targetCamera.transform.forward * targetZoom * Time.deltaTime;
+				targetCamera.transform.forward * targetZoom;
 		}
 	}
 }
