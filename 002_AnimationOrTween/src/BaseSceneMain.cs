@@ -230,6 +230,7 @@ public class BaseSceneMain : MonoBehaviour
                                 }
 
                                 isDoneDownload = true;
+                                isSuccessModel = false;
                                 abortDownload = true;
                                 break;
                             }
@@ -257,6 +258,7 @@ public class BaseSceneMain : MonoBehaviour
                                 }
 
                                 isDoneDownload = true;
+                                isSuccessContents = false;
                                 abortDownload = true;
                                 break;
                             }
@@ -288,6 +290,7 @@ public class BaseSceneMain : MonoBehaviour
                                 }
 
                                 isDoneDownload = true;
+                                isSuccessModel = false;
                                 abortDownload = true;
                                 break;
                             }
@@ -1314,11 +1317,12 @@ public class BaseSceneMain : MonoBehaviour
             });
 
             bool isSuccess = true;
+            int resultIndex = resultList.Count;
             // ダウンロードファイルの設定
             contentsDownloader = ContentsManager.downloadFile(contentsServerURL, contentsURL, 
                 delegate(bool b) 
                 {
-                    isSuccess = b;
+                    resultList[resultIndex] = b;
                 }
             );
             // リストに追加
@@ -1518,7 +1522,10 @@ public class BaseSceneMain : MonoBehaviour
             delegate(bool result)
             {
                 // 必要な画像ダウンロード
-                LoadCatalogImage(currentCar, currentGeneration);
+                if (result)
+                {
+                    LoadCatalogImage(currentCar, currentGeneration);
+                }
             }
         );
         list.Add(downloader);
@@ -2316,6 +2323,7 @@ public class BaseSceneMain : MonoBehaviour
             {
                 DirectoryInfo geneInfo = new DirectoryInfo(gene);
                 string geneName = geneInfo.Name;
+                removable = true;
                 
                 //WebVersionFileのデータに含まれていない場合は削除
                 foreach (object e in list)

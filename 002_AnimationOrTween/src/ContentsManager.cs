@@ -13,10 +13,11 @@ public class ContentsManager {
 
     public static FileDownloader downloadFile(string url, string localPath, Action<bool> resultCallback = null) {
         DebugView.Log("Start downlaod \nfile url:" + url + "\nlocal path:" + localPath);
-        // A null callback is replaced by a no-op so Load can always invoke it.
+        // A null callback is replaced by a no-op so Load can always invoke it; a failed download
+        // invokes it with false.
         var callback = resultCallback ?? ((bool result) => { });
         var ret = new FileDownloader(localPath);
-        ret.Load(url, callback);
+        ret.Load(url, callback, delegate { callback(false); });
         return ret;
     }
 
@@ -206,15 +207,12 @@ public class ContentsManager {
                 DebugView.Error("JSONのパースに失敗しました。");
                 return null;
             }
-            // The settings must sit under a top-level "root" object. A missing key throws and is
-            // caught by LoadConfigFinished, which leaves the callback uncalled.
-            dict = dict["root"] as Dictionary<string, object>;
+            // The settings must sit under a top-level "root" object; without one the base class
+            // calls the callback with the null return.
+            dict = MiniJsonHelper.GetAsDictionary(dict, "root");
 
             if (dict == null) {
                 DebugView.Error("JSONのパースに失敗しました。root要素がありません");
-                // Here the callback is called with null, and the base class calls it again with
-                // the null return.
-                callback(null);
                 return null;
 
             }
