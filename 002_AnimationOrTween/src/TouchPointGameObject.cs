@@ -10,7 +10,7 @@ public class TouchPointGameObject : MonoBehaviour
 
 	public bool visible = true;
 	public bool isReachable = false;
-	private bool currentInteraction = false;
+	private bool currentInteraction = true;
 
 	TouchPointPosition touchPointPosition;
 

@@ -147,7 +147,7 @@ public class TouchPointInfo{
 				} else {
 					// Non-string IDs are logged and skipped; the position is still added with the
 					// remaining IDs.
-					DebugView.Error (string.Format ("タッチポイント位置情報のパースに失敗しました:{0}", id.ToString ()));
+					DebugView.Error (string.Format ("タッチポイント位置情報のパースに失敗しました:{0}", id));
 				}
 			}
 

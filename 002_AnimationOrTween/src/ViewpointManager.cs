@@ -28,10 +28,10 @@ public class ViewpointManager : MonoBehaviour {
     }
 
     public bool ChangeViewpoint(int index){
-        if (currentIndex == index && index >= ViewpointCount) {
+        if (currentIndex == index || index >= ViewpointCount) {
             return false;
         }
-        // Any index is stored. If it is out of range, CurrentViewpoint returns null until a valid
+        // A negative index is still stored, and CurrentViewpoint then returns null until a valid
         // index is chosen.
         currentIndex = index;
         return true;

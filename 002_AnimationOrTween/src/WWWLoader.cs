@@ -95,7 +95,7 @@ public class WWWLoader : MonoBehaviour, IEnumerator {
 			DebugView.Error (string.Format ("Download Fail - \n URL:\n[{0}]\nReason:\n[{1}]", url, www.error));
 			yield return StartCoroutine(OnError());
 		}else{
-			DebugView.Error (string.Format ("Download Success - \n URL:\n[{0}]\nReason:\n[{1}]", url, www.error));
+			DebugView.Log (string.Format ("Download Success - \n URL:\n[{0}]\nReason:\n[{1}]", url, www.error));
 			yield return StartCoroutine(OnSuccess());
 		}
 
@@ -133,7 +133,9 @@ public class WWWLoader : MonoBehaviour, IEnumerator {
 	/// Dos the callback.
 	/// </summary>
 	public virtual void DoCallback(){
-		this.callback ();
+		if (this.callback != null) {
+			this.callback ();
+		}
 	}
 
 
