@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -95,6 +96,14 @@ public class HelperTests
 		Assert.Equal("wheel_b", part.name);
 		part = new GameObject("not loaded");
 		Drain(manager.LoadAsset<GameObject>("no_such_part", loaded => part = loaded));
+		Assert.Null(part);
+		Drain(manager.LoadCommonAsset(true));
+		Assert.True(manager.IsFinish);
+		File.WriteAllText(World.Persistent("samplecar/1/model/broken.assetbundle"), "broken");
+		Drain(manager.LoadAllAsset<Material>("broken", loaded => materials = loaded));
+		Assert.Null(materials);
+		part = new GameObject("not loaded");
+		Drain(manager.LoadMainAsset<GameObject>("broken", loaded => part = loaded));
 		Assert.Null(part);
 	}
 }

@@ -39,12 +39,29 @@ public class JobTests
 		World.Answer("コンテンツをダウンロードします", "Cancel");
 		World.RunUntil(() => World.Called("ShowContentsDownloadButton"));
 
+		// The model download fails and the retry is declined: the downloaded contents zip is kept for the next try.
+		var model = World.ServerFile("samplecar/1/model/Android/model_1.zip");
+		File.Move(model, model + ".away");
+		try
+		{
+			World.Send("{\"method\":\"DownloadCarContents\"}");
+			World.Answer("コンテンツをダウンロードします", "OK");
+			World.Answer("再度ダウンロードしますか？", "Cancel");
+			World.Answer("TOP画面より再度ダウンロードをお試しください。", "OK");
+			World.RunUntil(() => World.Called("DownloadCompleteCallback"));
+		}
+		finally { File.Move(model + ".away", model); }
+		Assert.True(File.Exists(World.Persistent("temp/contents_1.zip")));
+
+		Native.Calls.Clear();
 		World.Send("{\"method\":\"DownloadCarContents\"}");
-		World.Answer("コンテンツをダウンロードします", "OK");
+		World.Answer("3Dモデルをダウンロードします", "OK");
 		World.RunUntil(() => World.Called("DownloadCompleteCallback"));
 		Assert.Contains("DownloadCompleteCallback(CarContents:Sample Car:1, success, True)", Native.Calls);
 		Assert.True(File.Exists(World.Persistent("samplecar/1/model/setting.assetbundle")));
+		Assert.True(File.Exists(World.Persistent("samplecar/1/contents/root/jsonData/touchpoint.json")));
 		Assert.False(File.Exists(World.Persistent("temp/model_1.zip")));
+		Assert.False(File.Exists(World.Persistent("temp/contents_1.zip")));
 		World.RunUntil(() => World.Called("init("));
 	}
 
@@ -175,6 +192,14 @@ public class JobTests
 		World.RunUntil(() => World.Called("ChangeBackgroundCompleteCallback"));
 		var surround = GameObject.Find("SurroundContainer").transform;
 		Assert.Equal(new[] { "surround_1" }, surround.Select(t => t.name));
+
+		// A surround that can't be loaded leaves the shown one in place.
+		var env = (EnvManager)GameObject.FindObjectOfType(typeof(EnvManager));
+		env.surroundPaths[0] = "surround/missing";
+		Native.Calls.Clear();
+		World.Send("{\"method\":\"ChangeBackground\",\"arg\":{\"id\":0}}");
+		World.RunUntil(() => World.Called("ChangeBackgroundCompleteCallback"));
+		Assert.Equal(new[] { "surround_1" }, surround.Select(t => t.name));
 	}
 
 	[Fact]
@@ -255,6 +280,11 @@ public class JobTests
 		Host.Run("drag 600 300 800 300");
 		World.Frames(60);
 		Assert.NotEqual(innerYaw, inner.rotation.eulerAngles.y, 1);
+		var lens = CameraChanger.Current.innerCamera.targetCamera;
+		float fieldOfView = lens.fieldOfView;
+		Host.Run("scroll 1");
+		World.Frames(60);
+		Assert.Equal(fieldOfView - 0.5f, lens.fieldOfView, 0.05f);
 	}
 
 	[Fact]

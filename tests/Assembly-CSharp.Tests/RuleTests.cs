@@ -21,6 +21,8 @@ public class RuleTests
 		Assert.Equal(12, parsed.VersionItemList["model"][0].contentLength);
 		Assert.False(parsed.VersionItemList.ContainsKey("faq"));
 		Assert.Null(config.Parse("[1]", "1.0.0", true));
+		var twoVersions = VersionJson.Replace("\"appVer\":{", "\"appVer\":{\"0.8.0\":{\"contentsVersion\":\"6\"},");
+		Assert.Equal("7", config.Parse(twoVersions, "1.0.0", true).Single().ContentsVersion);
 
 		Assert.True(config.LoadVersion(VersionJson, "0.9.0", false));
 		config.SetVersion(DownloadContentsType.Faq, new List<VersionItem> { new VersionItem { versionName = "f", contentLength = 5 } });
@@ -140,6 +142,11 @@ public class RuleTests
 		Assert.False(new TouchPointInfo().Parse("{\"touchpoint\":{\"exteriorPointInfo\":[]}}"));
 	}
 
+	static CarSetting Setting(string part)
+	{
+		return CarSetting.Parse(Json.Deserialize("{\"gradeId\":\"1\",\"eColorCd\":\"C7P\",\"iColorCd\":\"x\",\"ePartsIds\":[\"" + part + "\"]}") as Dictionary<string, object>);
+	}
+
 	[Fact]
 	public void ANewerChangePartsRequestCancelsTheWaitingOne()
 	{
@@ -149,14 +156,72 @@ public class RuleTests
 		var owner = SceneMain.Instance;
 		foreach (var part in new[] { "wheel_a", "spoiler", "wheel_b" })
 		{
-			var setting = CarSetting.Parse(Json.Deserialize("{\"gradeId\":\"1\",\"eColorCd\":\"C7P\",\"iColorCd\":\"x\",\"ePartsIds\":[\"" + part + "\"]}") as Dictionary<string, object>);
-			owner.StartCoroutine(manager.ChangeParts(setting, true, new DefaultProgress()));
+			owner.StartCoroutine(manager.ChangeParts(Setting(part), true, new DefaultProgress()));
 			World.Frames(1);
 		}
 		bool sawSpoiler = false;
 		World.RunUntil(() => { sawSpoiler |= manager.SelectedModel.ContainsKey("spoiler"); return manager.SelectedModel.ContainsKey("wheel_b"); });
 		Assert.False(sawSpoiler);
 		Assert.Equal(new[] { "wheel_b" }, manager.SelectedModel.Keys);
+
+		// A request that comes after the worker hands over, before the waiter takes over, replaces the waiter.
+		manager = new CarManager();
+		manager.InitCar(new GameObject("cars").transform);
+		var worker = manager.ChangeParts(Setting("wheel_a"), true, null);
+		worker.MoveNext();
+		var waiter = manager.ChangeParts(Setting("spoiler"), true, null);
+		waiter.MoveNext();
+		while (worker.MoveNext()) { }
+		var newest = manager.ChangeParts(Setting("wheel_a"), true, null);
+		newest.MoveNext();
+		while (waiter.MoveNext()) { }
+		for (int i = 0; i < 100 && newest.MoveNext(); i++) { }
+		Assert.Equal(new[] { "wheel_a" }, manager.SelectedModel.Keys);
+	}
+
+	[Fact]
+	public void ShowCarGetsPastBrokenAndMissingModelFilesAndRecoversOnceTheyAreBack()
+	{
+		World.BootInstalled();
+		var colors = World.Persistent("samplecar/1/model/colormaterial.assetbundle");
+		var colorBytes = File.ReadAllBytes(colors);
+		File.Delete(colors);
+		File.WriteAllText(World.Persistent("samplecar/1/model/base_ext.assetbundle"), "broken");
+		File.WriteAllText(World.Persistent("samplecar/1/model/spoiler.assetbundle"), "broken");
+		World.ShowCar();
+		Assert.Contains("spoiler", GameObject.FindGameObjectsWithTag("Option").Select(g => g.name));
+
+		File.WriteAllBytes(colors, colorBytes);
+		World.ShowCar("1", "\"body_std\",\"wheel_a\"", "W01");
+		Assert.Equal(new[] { "body_std", "wheel_a" }, GameObject.FindGameObjectsWithTag("Option").Select(g => g.name).OrderBy(n => n));
+		Assert.All(GameObject.FindGameObjectsWithTag("CarBody"), body => Assert.Equal(0.95f, body.renderer.sharedMaterial.color.g, 3));
+	}
+
+	[Fact]
+	public void AFailedAppContentsDownloadIsNotRecordedAndIsTriedAgain()
+	{
+		var json = World.ServerFile("appcontents/1.0.0/appcontents.json");
+		var zip = World.ServerFile("appcontents/1.0.0/howtouse/howtouse_1.zip");
+		var text = File.ReadAllText(json);
+		File.WriteAllText(json, text.Replace("\"howtouse_1.zip\", \"extractZip\": true", "\"howtouse_1.zip\", \"extractZip\": false"));
+		File.Move(zip, zip + ".away");
+		try
+		{
+			World.Reset();
+			Host.Start();
+			World.Answer("ご利用規約", "OK");
+			World.RunUntil(() => World.Showing("通信エラー"));
+			Assert.NotEqual("1", SceneStatus.Instance.CarStatus.HowToVersion);
+			File.Move(zip + ".away", zip);
+			World.Answer("通信エラー", "OK");
+			World.RunUntil(() => World.Called("init2D("));
+			Assert.Equal("1", SceneStatus.Instance.CarStatus.HowToVersion);
+		}
+		finally
+		{
+			File.WriteAllText(json, text);
+			if (File.Exists(zip + ".away")) File.Move(zip + ".away", zip);
+		}
 	}
 
 	[Fact]
@@ -179,6 +244,9 @@ public class RuleTests
 		model.VerifyDownloadVersion();
 		Assert.Single(model.GetDownloadVersion());
 		Assert.False(model.IsInstalled());
+
+		Directory.Delete(World.Persistent("samplecar/1/contents"), true);
+		Assert.False(new EmanualDownloadContents().IsInstalled());
 	}
 
 	static void FailFaqDownload(string dialog)
