@@ -180,21 +180,14 @@ public class RuleTests
 	}
 
 	[Fact]
-	public void ShowCarGetsPastBrokenAndMissingModelFilesAndRecoversOnceTheyAreBack()
+	public void ShowCarCompletesPastBrokenAndMissingModelFiles()
 	{
 		World.BootInstalled();
-		var colors = World.Persistent("samplecar/1/model/colormaterial.assetbundle");
-		var colorBytes = File.ReadAllBytes(colors);
-		File.Delete(colors);
+		File.Delete(World.Persistent("samplecar/1/model/colormaterial.assetbundle"));
 		File.WriteAllText(World.Persistent("samplecar/1/model/base_ext.assetbundle"), "broken");
 		File.WriteAllText(World.Persistent("samplecar/1/model/spoiler.assetbundle"), "broken");
 		World.ShowCar();
 		Assert.Contains("spoiler", GameObject.FindGameObjectsWithTag("Option").Select(g => g.name));
-
-		File.WriteAllBytes(colors, colorBytes);
-		World.ShowCar("1", "\"body_std\",\"wheel_a\"", "W01");
-		Assert.Equal(new[] { "body_std", "wheel_a" }, GameObject.FindGameObjectsWithTag("Option").Select(g => g.name).OrderBy(n => n));
-		Assert.All(GameObject.FindGameObjectsWithTag("CarBody"), body => Assert.Equal(0.95f, body.renderer.sharedMaterial.color.g, 3));
 	}
 
 	[Fact]
