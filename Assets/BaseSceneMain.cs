@@ -847,16 +847,16 @@ public class BaseSceneMain : MonoBehaviour
             {
                 // ダウンロードの最終処理が完了するまで、ダウンロードと展開を実施する
                 bool isDoneDownload = false;
-                bool isSuccessFaq = true;
+                bool isSuccessCatalog = true;
                 Action<bool> resultCallback = delegate(bool isSuccess)
                 {
-                    isSuccessFaq &= isSuccess;
+                    isSuccessCatalog &= isSuccess;
                 };
 
                 while (!isDoneDownload)
                 {
                     // 初期化
-                    isSuccessFaq = true;
+                    isSuccessCatalog = true;
 
                     StepProgress sp = new StepProgress(downloadCount + extractCount);
 
@@ -868,7 +868,7 @@ public class BaseSceneMain : MonoBehaviour
                     yield return StartCoroutine(DownloadCatalogZipRoutine(info, resultCallback, sp, true));
 
                     // ダウンロードエラー
-                    if (!isSuccessFaq)
+                    if (!isSuccessCatalog)
                     {
                         CloseProgress();
 
@@ -899,7 +899,7 @@ public class BaseSceneMain : MonoBehaviour
                         DebugView.Info("BaseSceneMain - コンテンツの展開を開始");
                         yield return StartCoroutine(ExtractCatalogZipRoutine(info, resultCallback, sp, true));
 
-                        if (!isSuccessFaq)
+                        if (!isSuccessCatalog)
                         {
                             CloseProgress();
                             yield return StartCoroutine(ShowExtractErrorDialogRoutine(dialogResultAction));
@@ -1561,22 +1561,22 @@ public class BaseSceneMain : MonoBehaviour
             DebugView.Error("LoadCatalogImage - catalogjsonのパースに失敗しました");
             return;
         }
-        foreach (object i in catalogCarList)
+        foreach (object carItem in catalogCarList)
         {
-            Dictionary<string, object> dict2 = i as Dictionary<string, object>;
-            if (dict2 != null)
+            Dictionary<string, object> carCatalog = carItem as Dictionary<string, object>;
+            if (carCatalog != null)
             {
-                string s = dict2["seriesCode"].ToString();
-                string g = dict2["generationCode"].ToString();
-                if (s == car && g == generation)
+                string seriesCode = carCatalog["seriesCode"].ToString();
+                string generationCode = carCatalog["generationCode"].ToString();
+                if (seriesCode == car && generationCode == generation)
                 {
-                    DebugView.Log(string.Format("[Add]{0}/{1}", s, g));
-                    catalogGenerationList = MiniJsonHelper.GetAsList(dict2, new string[] { "catalogList" });
+                    DebugView.Log(string.Format("[Add]{0}/{1}", seriesCode, generationCode));
+                    catalogGenerationList = MiniJsonHelper.GetAsList(carCatalog, new string[] { "catalogList" });
                     break;
                 }
                 else
                 {
-                    DebugView.Log(string.Format("[Skip]{0}/{1}(current:{2}/{3})", s, g, car, generation));
+                    DebugView.Log(string.Format("[Skip]{0}/{1}(current:{2}/{3})", seriesCode, generationCode, car, generation));
                 }
             }
         }
@@ -1596,12 +1596,12 @@ public class BaseSceneMain : MonoBehaviour
         CreateNoMedia(thumbDir);
 
         // ロードの作成
-        foreach (object j in catalogGenerationList)
+        foreach (object catalogItem in catalogGenerationList)
         {
-            Dictionary<string, object> dict3 = j as Dictionary<string, object>;
-            if (dict3 != null)
+            Dictionary<string, object> catalog = catalogItem as Dictionary<string, object>;
+            if (catalog != null)
             {
-                string thumbPath = dict3["thumbnailPath"].ToString();
+                string thumbPath = catalog["thumbnailPath"].ToString();
                 string thumbUrl = string.Empty;
                 if (thumbPath.StartsWith("http"))
                 {
@@ -1612,7 +1612,7 @@ public class BaseSceneMain : MonoBehaviour
                     thumbUrl = string.Format("{0}{1}", THUMBNAIL_HOST, thumbPath);
                 }
 
-                string path = ResourceUtil.GetLocalCatalogThumbnailPath(car, generation, dict3["catalogId"].ToString());
+                string path = ResourceUtil.GetLocalCatalogThumbnailPath(car, generation, catalog["catalogId"].ToString());
                 StartCoroutine(ContentsManager.downloadFile(
                     thumbUrl,
                     path,
@@ -2329,10 +2329,10 @@ public class BaseSceneMain : MonoBehaviour
                 foreach (object e in list)
                 {
                     Dictionary<string, object> dict = e as Dictionary<string, object>;
-                    string car2 = dict["Car"] as string;
+                    string listedCar = dict["Car"] as string;
                     string generation = dict["Generation"] as string;
                     
-                    if (carName == car2 && geneName == generation)
+                    if (carName == listedCar && geneName == generation)
                     {
                         removable = false;
                     }

@@ -53,8 +53,8 @@ public class CameraChanger : MonoBehaviour {
 			
 			// A changer made here has no cameras or lights assigned. ChangeCamera needs
 			// outerCamera and innerCamera set before it is called.
-			GameObject conigGo = new GameObject("_CameraChanger");
-			changer = conigGo.AddComponent<CameraChanger>();
+			GameObject changerGo = new GameObject("_CameraChanger");
+			changer = changerGo.AddComponent<CameraChanger>();
 			changer.Init();
 			return changer;
 		}	

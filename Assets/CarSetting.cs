@@ -60,12 +60,11 @@ public class CarSetting
         // eParts is always an array, empty when ePartsIds is absent.
         carSetting.eParts = ePartsIds.ToArray();
 
-        // The ePartsList variable is reused here to hold the iPartsIds list.
-        ePartsList = MiniJsonHelper.GetAsList(jsonObj, "iPartsIds");
+        List<object> iPartsList = MiniJsonHelper.GetAsList(jsonObj, "iPartsIds");
         List<string> iPartsIds = new List<string>();
-        if (ePartsList != null)
+        if (iPartsList != null)
         {
-            foreach (object obj in ePartsList)
+            foreach (object obj in iPartsList)
             {
                 string name = obj.ToString();
                 if (string.IsNullOrEmpty(name)) continue;

@@ -42,37 +42,27 @@ public class DebugTimeCounter
 	/// </summary>
 	public override string ToString()
 	{
-		int num = 0;
+		int number = 0;
 		int count = this.timeList.Count;
 		if (count < 2)
 		{
 			return this._prefix + " no time data";
 		}
 		StringBuilder stringBuilder = new StringBuilder();
-		float num2 = 0f;
-		float num3 = 0f;
-		using (List<float>.Enumerator enumerator = this.timeList.GetEnumerator())
+		float previousTime = 0f;
+		float currentTime = 0f;
+		foreach (float time in this.timeList)
 		{
-			while (enumerator.MoveNext())
+			number++;
+			if (number == 1)
 			{
-				float current = enumerator.Current;
-				num++;
-				if (num == 1)
-				{
-					num3 = current;
-				}
-				else
-				{
-					num2 = num3;
-					num3 = current;
-					stringBuilder.AppendFormat("{0} time{1}-{2}: {3:0.000}", new object[]
-					{
-						this._prefix,
-						num,
-						num - 1,
-						num3 - num2
-					}).AppendLine();
-				}
+				currentTime = time;
+			}
+			else
+			{
+				previousTime = currentTime;
+				currentTime = time;
+				stringBuilder.AppendFormat("{0} time{1}-{2}: {3:0.000}", this._prefix, number, number - 1, currentTime - previousTime).AppendLine();
 			}
 		}
 		stringBuilder.AppendFormat("{0} time(total): {1:0.000}", this._prefix, this.timeList[count - 1] - this.timeList[0]).AppendLine();

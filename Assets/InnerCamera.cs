@@ -113,7 +113,7 @@ public class InnerCamera : MonoBehaviour {
 			// target angle calculation   // + continued dragging
 			targetAngle += axisX;
 			// SmoothDampAngle handles the 0/360 wrap, so targetAngle may briefly exceed 360 before
-			// line 289 folds it back.
+			// the modulo below folds it back.
 			smoothTargetAngle = Mathf.SmoothDampAngle(currentAngle, targetAngle, 
 				ref rotateVelocity, smoothFactor);
 			// For example, 370 becomes 10 and -10 becomes 350.

@@ -525,7 +525,7 @@ public class SceneMain : BaseSceneMain
 		// この操作を行わないと起動状態（ユーザー操作）によるUnity側調整値がリセットされてしまう。
 		//--------------------------------------------------
 		go.transform.parent = carAssetContainer.transform.parent;
-		GameObject gui = null; // アセットの中から出てきた背景の箱オブジェクト
+		GameObject ground = null; // アセットの中から出てきた背景の箱オブジェクト
 		GameObject center = null; // アセットの中から出てきた車の回転軸オブジェクト
 		//アセットの中から出てきた設定用アタッチメント
 		GameObject oExtCameraGo = null;
@@ -538,38 +538,38 @@ public class SceneMain : BaseSceneMain
 		// setting.
 		foreach (Transform t in go.GetComponentsInChildren(typeof(Transform)))
 		{
-			GameObject go2 = t.gameObject;
-			if (go2.name == "CarCenter")
+			GameObject child = t.gameObject;
+			if (child.name == "CarCenter")
 			{
-				center = go2;
+				center = child;
 			}
-			else if (go2.name == "Ground")
+			else if (child.name == "Ground")
 			{
-				gui = go2;
+				ground = child;
 			}
-			else if (go2.name == "ExtCameraPosition")
+			else if (child.name == "ExtCameraPosition")
 			{
-				oExtCameraGo = go2;
+				oExtCameraGo = child;
 			}
-			else if (go2.name == "ExtCameraPositionMin")
+			else if (child.name == "ExtCameraPositionMin")
 			{
-				oExtCameraMinGo = go2;
+				oExtCameraMinGo = child;
 			}
-			else if (go2.name == "ExtCameraPositionMax")
+			else if (child.name == "ExtCameraPositionMax")
 			{
-				oExtCameraMaxGo = go2;
+				oExtCameraMaxGo = child;
 			}
-			else if (go2.name.StartsWith("IntCameraPosition-"))
+			else if (child.name.StartsWith("IntCameraPosition-"))
 			{
 				//ビュー用のマウントポイントは、名前で
 				//ソートできるリストに格納する
-				intCameraGoList[go2.name] = go2;
+				intCameraGoList[child.name] = child;
 			}
 			// This check is separate from the name chain, so an object can be both a named mount
 			// and the look target.
-			if (go2.CompareTag("LookTarget"))
+			if (child.CompareTag("LookTarget"))
 			{
-				intCameraLookTarget = go2;
+				intCameraLookTarget = child;
 			}
 
 		}
@@ -578,10 +578,10 @@ public class SceneMain : BaseSceneMain
 		// 背景オブジェクトを環境オブジェクトとしてコピー
 		//--------------------------------------------------
 
-		if (gui != null)
+		if (ground != null)
 		{
 			DebugView.Log("背景の大地オブジェクトセット");
-			envManager.surroundContainer.transform.position = gui.transform.position;
+			envManager.surroundContainer.transform.position = ground.transform.position;
 		}
 
 		if (intCameraLookTarget != null)

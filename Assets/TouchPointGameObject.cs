@@ -122,10 +122,10 @@ public class TouchPointGameObject : MonoBehaviour
 		obj.touchPointPosition = position;
 
 		//接触用コライダー
-		SphereCollider spherCollidr = obj.gameObject.AddComponent<SphereCollider>();
+		SphereCollider sphereCollider = obj.gameObject.AddComponent<SphereCollider>();
 		// The linecast in IsReachableTouchPoint counts the point as visible only when it hits this
 		// collider first, so without it the marker is never shown.
-		spherCollidr.radius = 0.01f;
+		sphereCollider.radius = 0.01f;
 
 		return obj;
 	}
@@ -163,14 +163,14 @@ public class TouchPointGameObject : MonoBehaviour
 		
 		RaycastHit checkHit ;
 		Vector3 start = camera.gameObject.transform.position;
-		bool isAutoLocationStandingInCamera = false;
+		bool isTargetHit = false;
 		if (Physics.Linecast(start, targetObj.position, out checkHit)) {
 			// Any collider closer to the camera on the line means the point is hidden. If nothing
 			// is hit at all, the point also counts as not reachable.
-			isAutoLocationStandingInCamera = (targetObj.gameObject == checkHit.collider.gameObject);
+			isTargetHit = (targetObj.gameObject == checkHit.collider.gameObject);
 		}
 
-		return isAutoLocationStandingInCamera;
+		return isTargetHit;
 	}
 	
 	// タッチポイント作成

@@ -572,8 +572,8 @@ public class VersionConfig
                     if(appVer == appVersion)
                     {
                         //アプリバージョンが一致するの時に追加
-                        Dictionary<string, object> autVerDic = appVerItem.Value as Dictionary<string, object >;
-                        CarGenerationVersion carGenerationVersionItem = ParseCarGeneration(carName, generationName, autVerDic);
+                        Dictionary<string, object> appVerDic = appVerItem.Value as Dictionary<string, object >;
+                        CarGenerationVersion carGenerationVersionItem = ParseCarGeneration(carName, generationName, appVerDic);
 
                         DebugView.Log(string.Format("- addVersion:[{0}][{1}]", carName, generationName));
 
@@ -595,8 +595,8 @@ public class VersionConfig
                 {
                     // Only reached when no key matched, so each generation adds at most one
                     // fallback entry.
-                    Dictionary<string, object> autVerDic = appVerList[latestVersion] as Dictionary<string, object>;
-                    CarGenerationVersion carGenerationVersionItem = ParseCarGeneration(carName, generationName, autVerDic);
+                    Dictionary<string, object> appVerDic = appVerList[latestVersion] as Dictionary<string, object>;
+                    CarGenerationVersion carGenerationVersionItem = ParseCarGeneration(carName, generationName, appVerDic);
 
                     DebugView.Log(string.Format("- addVersion:[{0}][{1}]", carName, generationName));
 

@@ -71,9 +71,9 @@ public class WebviewDebugWindow : MonoBehaviour
 	private void UpdateLog()
 	{
 		StringBuilder stringBuilder = new StringBuilder();
-		foreach (string current in this.logList)
+		foreach (string log in this.logList)
 		{
-			stringBuilder.AppendLine(current);
+			stringBuilder.AppendLine(log);
 		}
 		this.debugText = stringBuilder.ToString();
 		if (this.activateOnChanged)
