@@ -143,7 +143,7 @@ public class AppConfig
         // Only a real JSON boolean counts; a string such as "true" or a number yields false.
         var ret = obj as System.Boolean?;
         if (!ret.HasValue) return false;
-		return ret.HasValue ? ret.Value : false;
+		return ret.Value;
     }
 
 }

@@ -73,7 +73,7 @@ public class BaseSceneMain : MonoBehaviour
     {
         string[] sizeString = { "byte", "KB", "MB", "GB" };
         int index = 0;
-        float fSize = (float)size;
+        float fSize = size;
         for (int i = 0; i < sizeString.Length; i++)
         {
             if (fSize < 1024.0)
@@ -1347,7 +1347,7 @@ public class BaseSceneMain : MonoBehaviour
                 }
             }
 
-            yield return (float)(progress*100/downloaderList.Count);
+            yield return progress*100/downloaderList.Count;
         }
 
         yield return null;

@@ -201,8 +201,7 @@ public class ContentsManager {
             DebugView.Info("JSONのロードに成功しました。\n" + json);
             //パースします
 
-            var p = MiniJSON.Json.Deserialize(json);
-            var dict = p as Dictionary<string, object>;
+            var dict = MiniJSON.Json.Deserialize(json) as Dictionary<string, object>;
             if (dict == null) {
                 DebugView.Error("JSONのパースに失敗しました。");
                 return null;

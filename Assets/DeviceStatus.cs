@@ -27,21 +27,16 @@ public class DeviceStatus
 	/// </summary>
 	public void Init()
 	{
-		DeviceStatus.targetClass = new AndroidJavaClass("jp.selrozo.carapp.unityinterface.util.DeviceStatus");
+		DeviceStatus.targetClass = new AndroidJavaClass(DeviceStatus.className);
 	}
 
 	public static bool isNetworkReachable()
 	{
-		bool result = true;
-		result = DeviceStatus.targetClass.CallStatic<bool>("isNetWork", new object[0]);
-		return result;
+		return DeviceStatus.targetClass.CallStatic<bool>("isNetWork");
 	}
 
 	public static ulong getDiskFree()
 	{
-		ulong result = 1073741824uL;
-		long num = DeviceStatus.targetClass.CallStatic<long>("getStorageFree", new object[0]);
-		result = (ulong)num;
-		return result;
+		return (ulong)DeviceStatus.targetClass.CallStatic<long>("getStorageFree");
 	}
 }

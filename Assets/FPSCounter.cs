@@ -36,7 +36,7 @@ public class FPSCounter
 			this.frames++;
 			if (this.timeleft <= 0f)
 			{
-				this.current = this.accum / (float)this.frames;
+				this.current = this.accum / this.frames;
 				this.timeleft = this.updateInterval;
 				this.accum = 0f;
 				this.frames = 0;

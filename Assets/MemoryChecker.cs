@@ -35,7 +35,6 @@ public class MemoryChecker : MonoBehaviour
 
 	private string CalculateMemory(GameObject targetRootGameObject)
 	{
-		string mem = null;
-		return mem;
+		return null;
 	}
 }

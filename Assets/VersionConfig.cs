@@ -691,7 +691,7 @@ public class VersionConfig
                     long? serverSize = item["size"] as long?;
                     if (serverSize.HasValue)
                     {
-                        versionItem.contentLength = serverSize.HasValue ? serverSize.Value : 0;
+                        versionItem.contentLength = serverSize.Value;
                     }
                     else
                     {

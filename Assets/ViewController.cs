@@ -272,7 +272,6 @@ public class ViewController : MonoBehaviour
                 break;
 
             case "SwitchingInteriorTouchPoint":
-                bool x = GetBool(args["visible"]);
                 sendTarget.SendMessage(methodName, GetBool(args["visible"]));
                 break;
 

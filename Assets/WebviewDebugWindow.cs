@@ -33,7 +33,7 @@ public class WebviewDebugWindow : MonoBehaviour
 		WebviewDebugWindow.currentInstance = this;
 		// Half the screen width and two thirds of its height in integer pixels, e.g. 1080x1920
 		// gives 540x1280.
-		this.windowRect = new Rect(0f, 50f, (float)(Screen.width / 2), (float)(Screen.height - Screen.height / 3));
+		this.windowRect = new Rect(0f, 50f, Screen.width / 2, Screen.height - Screen.height / 3);
 	}
 
 	private void Update()
@@ -98,18 +98,14 @@ public class WebviewDebugWindow : MonoBehaviour
 
 	private void ShowWebViewDebugWindow(int windowId)
 	{
-		if (GUILayout.Button("clear", new GUILayoutOption[0]))
+		if (GUILayout.Button("clear"))
 		{
 			this.debugText = string.Empty;
 			this.logList.Clear();
 		}
-		this.scroll = GUILayout.BeginScrollView(this.scroll, new GUILayoutOption[0]);
+		this.scroll = GUILayout.BeginScrollView(this.scroll);
 		// Edits typed into the area replace debugText until the log is rebuilt.
-		this.debugText = GUILayout.TextArea(this.debugText, new GUILayoutOption[]
-		{
-			GUILayout.MinWidth(400f),
-			GUILayout.MinHeight(800f)
-		});
+		this.debugText = GUILayout.TextArea(this.debugText, GUILayout.MinWidth(400f), GUILayout.MinHeight(800f));
 		GUILayout.EndScrollView();
 		// Called last so controls drawn above keep their input and the rest of the window drags.
 		GUI.DragWindow();
