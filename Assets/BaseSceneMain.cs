@@ -205,7 +205,7 @@ public class BaseSceneMain : MonoBehaviour
                         StepProgress sp = new StepProgress(downloadCount + extractCount);
 
                         // 進捗の表示
-                        StartCoroutine(ShowProgress(sp, "ダウンロード中", true, false));
+                        StartCoroutine(ShowProgress(sp, Messages.DownloadProgressTitle, true, false));
 
                         // Contentsファイルのダウンロード
                         DebugView.Info("BaseSceneMain - コンテンツのダウンロードを開始");
@@ -481,7 +481,7 @@ public class BaseSceneMain : MonoBehaviour
                         StepProgress sp = new StepProgress(downloadCount + extractCount);
 
                         // 進捗の表示
-                        StartCoroutine(ShowProgress(sp, "ダウンロード中", true, false));
+                        StartCoroutine(ShowProgress(sp, Messages.DownloadProgressTitle, true, false));
 
                         // ダウンロード
                         DebugView.Info("BaseSceneMain - コンテンツの取得を開始");
@@ -693,7 +693,7 @@ public class BaseSceneMain : MonoBehaviour
                         StepProgress sp = new StepProgress(downloadCount + extractCount);
 
                         // 進捗の表示
-                        StartCoroutine(ShowProgress(sp, "ダウンロード中", true, false));
+                        StartCoroutine(ShowProgress(sp, Messages.DownloadProgressTitle, true, false));
 
                         // ダウンロード
                         DebugView.Info("BaseSceneMain - コンテンツの取得を開始");
@@ -861,7 +861,7 @@ public class BaseSceneMain : MonoBehaviour
                     StepProgress sp = new StepProgress(downloadCount + extractCount);
 
                     // 進捗の表示
-                    StartCoroutine(ShowProgress(sp, "ダウンロード中", true, false));
+                    StartCoroutine(ShowProgress(sp, Messages.DownloadProgressTitle, true, false));
 
                     // ダウンロード
                     DebugView.Info("BaseSceneMain - コンテンツの取得を開始");
@@ -1132,7 +1132,7 @@ public class BaseSceneMain : MonoBehaviour
             yield break;
         }
 
-        yield return StartCoroutine(UIAlertView.ShowAlert(string.Empty, "ご利用規約または、このAppの使い方が新しくなりましたのでダウンロードします。", UIAlertView.AlertType.OK));
+        yield return StartCoroutine(UIAlertView.ShowAlert(string.Empty, Messages.TermUpdateMessage, UIAlertView.AlertType.OK));
 
         bool isSuccess = false;
         while (!isSuccess)
@@ -1140,7 +1140,7 @@ public class BaseSceneMain : MonoBehaviour
             DefaultProgress progress = null;
             progress = new DefaultProgress();
             progress.Message = "0%";
-            StartCoroutine(ShowProgress(progress, "ダウンロード中", false, false));
+            StartCoroutine(ShowProgress(progress, Messages.DownloadProgressTitle, false, false));
 
             // ダウンロードする
             Action<bool> downloadCallback = delegate(bool result) 
@@ -1169,7 +1169,7 @@ public class BaseSceneMain : MonoBehaviour
             // サーバとの通信に失敗したのでエラー表示
             if (!isSuccess)
             {
-                yield return StartCoroutine(UIAlertView.ShowAlert("通信エラー", "通信中にエラーが発生しました。電波状況の良いところでお試しください。", UIAlertView.AlertType.OK));
+                yield return StartCoroutine(UIAlertView.ShowAlert(Messages.NetworkErrorMustRetryTitle, Messages.NetworkErrorMustRetryMessage, UIAlertView.AlertType.OK));
             }
         }
 
@@ -2142,8 +2142,8 @@ public class BaseSceneMain : MonoBehaviour
     /// <returns>The network error dialog routine.</returns>
     private IEnumerator ShowNetworkErrorDialogRoutine()
     {
-        return UIAlertView.ShowAlert("通信エラー", 
-            "通信中にエラーが発生しました。電波状況の良いところでお試し下さい。", 
+        return UIAlertView.ShowAlert(Messages.NetworkErrorTitle, 
+            Messages.NetworkErrorMessage, 
             UIAlertView.AlertType.OK);
     }
 
@@ -2153,8 +2153,8 @@ public class BaseSceneMain : MonoBehaviour
     /// <returns>The storage error dialog routine.</returns>
     private IEnumerator ShowStorageErrorDialogRoutine()
     {
-        return UIAlertView.ShowAlert("ストレージの空き領域がありません", 
-            "ストレージは”設定”で管理できます。",
+        return UIAlertView.ShowAlert(Messages.ZipDownloadEnoughStorageTitle, 
+            Messages.ZipDownloadEnoughStorageMessage,
             UIAlertView.AlertType.OK);
     }
 
@@ -2164,8 +2164,8 @@ public class BaseSceneMain : MonoBehaviour
     /// <returns>The download error dialog routine.</returns>
     private IEnumerator ShowDownloadErrorDialogRoutine(Action<bool> resultCallback)
     {
-        UIAlertView contentsDlErrorConfirm = UIAlertView.CreateAlert("データのダウンロードに失敗しました。",
-            "再度ダウンロードしますか？",
+        UIAlertView contentsDlErrorConfirm = UIAlertView.CreateAlert(Messages.ZipDownloadConfirmRetryTitle,
+            Messages.ZipDownloadConfirmRetryMessage,
             UIAlertView.AlertType.YesNo);
         yield return StartCoroutine(contentsDlErrorConfirm.ShowModal());
 
@@ -2175,8 +2175,8 @@ public class BaseSceneMain : MonoBehaviour
         }
         else
         {
-            yield return StartCoroutine(UIAlertView.ShowAlert("データのダウンロードに失敗しました。",
-                "TOP画面より再度ダウンロードをお試しください。",
+            yield return StartCoroutine(UIAlertView.ShowAlert(Messages.ZipDownloadRetryAbortTitle,
+                Messages.ZipDownloadRetryAbortMessage,
                 UIAlertView.AlertType.OK));
 
             resultCallback( false );
@@ -2189,8 +2189,8 @@ public class BaseSceneMain : MonoBehaviour
     /// <returns>The extract error dialog routine.</returns>
     private IEnumerator ShowExtractErrorDialogRoutine(Action<bool> resultCallback)
     {
-        UIAlertView contentsDlErrorConfirm = UIAlertView.CreateAlert("データの展開に失敗しました。",
-            "再度ダウンロードしますか？",
+        UIAlertView contentsDlErrorConfirm = UIAlertView.CreateAlert(Messages.ZipExtractConfirmRetryTitle,
+            Messages.ZipExtractConfirmRetryMessage,
             UIAlertView.AlertType.YesNo);
         yield return StartCoroutine(contentsDlErrorConfirm.ShowModal());
 
@@ -2200,8 +2200,8 @@ public class BaseSceneMain : MonoBehaviour
         }
         else
         {
-            yield return StartCoroutine(UIAlertView.ShowAlert(string.Empty,
-                "TOP画面より再度ダウンロードをお試しください。",
+            yield return StartCoroutine(UIAlertView.ShowAlert(Messages.ZipExtractRetryAbortTitle,
+                Messages.ZipExtractRetryAbortMessage,
                 UIAlertView.AlertType.OK));
             resultCallback(false);
         }

@@ -171,9 +171,7 @@ public class CarStatus
     {
         Car = car;
         Generation = generation;
-        // An empty string marks that no contents have been applied yet, matching
-        // DEFAULT_CONTENTS_VERSION.
-        ContentsVersion = string.Empty;
+        ContentsVersion = DEFAULT_CONTENTS_VERSION;
         Save();
     }
 
@@ -238,7 +236,7 @@ public class CarStatus
         // back; this also runs after a failed parse if the current dict lacks the key.
         if ( ContentsVersion == null )
         {
-            ContentsVersion = String.Empty;
+            ContentsVersion = DEFAULT_CONTENTS_VERSION;
             Save();
         }
 

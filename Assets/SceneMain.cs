@@ -708,7 +708,7 @@ public class SceneMain : BaseSceneMain
 		// change needs it.
 		if(isNeedEnvLoad || carManager.isShowProgress(carSetting, isExteria))
 		{
-			StartCoroutine(ShowProgress(progress, "3Dモデルをロードしています", false, false));
+			StartCoroutine(ShowProgress(progress, Messages.ModelLoadMessage, false, false));
 		}
 
 		// リソース読み込みが必要な場合はリソース類を再ロード
